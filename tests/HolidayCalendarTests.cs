@@ -1,13 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using SharePointStub;
 using Xunit;
 
 namespace VeldeRix.SharePointHolidayLoader.Tests
 {
     public class HolidayCalendarTests
     {
-        static HolidayCalendar LoadText(string text)
+        internal static HolidayCalendar LoadText(string text)
         {
             var fileName = Path.GetTempFileName();
             try
@@ -21,7 +25,7 @@ namespace VeldeRix.SharePointHolidayLoader.Tests
             }
         }
 
-        const string TwoCountries = "[Norway] 47\nNational Day, 2024/5/17\nChristmas Day, 2024/12/25\n[Sweden] 46\nNational Day, 2024/6/6\n";
+        internal const string TwoCountries = "[Norway] 47\nNational Day, 2024/5/17\nChristmas Day, 2024/12/25\n[Sweden] 46\nNational Day, 2024/6/6\n";
 
         [Fact]
         public void LoadReadsCountriesAndHolidaysInFileOrder()
@@ -36,6 +40,56 @@ namespace VeldeRix.SharePointHolidayLoader.Tests
             Assert.Equal(new DateTime(2024, 6, 6), calendar["sweden"].Holidays.Single().Date);
             Assert.Same(calendar[1], calendar["SWEDEN"]);
             Assert.Equal(3, calendar.EventCount);
+        }
+    }
+
+    public class PublishTests : IDisposable
+    {
+        readonly Uri site;
+        readonly SharePointServer server;
+        readonly HolidayCalendar calendar = HolidayCalendarTests.LoadText(HolidayCalendarTests.TwoCountries);
+
+        public PublishTests()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            site = new Uri(string.Format("http://127.0.0.1:{0}/", ((IPEndPoint)probe.LocalEndpoint).Port));
+            probe.Stop();
+            server = new SharePointServer(site.ToString(), new[] { "Holidays" });
+            server.Start();
+        }
+
+        public void Dispose()
+        {
+            server.Stop();
+        }
+
+        [Fact]
+        public void PublishStoresOneAllDayItemForEachHoliday()
+        {
+            var progress = new List<int>();
+
+            Assert.True(calendar.Publish(site, "holidays", null, "Norway", progress.Add));
+
+            var items = server.Lists[0].Items;
+            Assert.Equal(new[] { "National Day", "Christmas Day" }, items.Select(i => i["Title"]));
+            Assert.All(items, i => Assert.Equal("Norway", i["Location"]));
+            Assert.All(items, i => Assert.Equal("Holiday", i["Category"]));
+            Assert.All(items, i => Assert.Equal("True", i["fAllDayEvent"]));
+            Assert.Equal(new[] { "2024-05-17T00:00:00Z", "2024-12-25T00:00:00Z" }, items.Select(i => i["EventDate"]));
+            Assert.All(items, i => Assert.Equal(i["EventDate"], i["EndDate"]));
+            Assert.Equal(new[] { 1, 2 }, progress);
+        }
+
+        [Fact]
+        public void PublishReportsAnUnknownListOrCountry()
+        {
+            Assert.False(calendar.Publish(site, "Tasks", null, "Norway"));
+            Assert.Contains("List does not exist", calendar.LastException.Message);
+
+            Assert.False(calendar.Publish(site, "Holidays", null, "Denmark"));
+            Assert.IsType<InvalidOperationException>(calendar.LastException);
+            Assert.Empty(server.Lists[0].Items);
         }
     }
 }
