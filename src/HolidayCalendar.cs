@@ -53,9 +53,9 @@ namespace VeldeRix.SharePointHolidayLoader
                     var match = countryRegex.Match(line);
                     if (match.Success)
                     {
-                        // The previous country is stored when the next header starts, so an
-                        // intermediate country is kept even with no holidays.
-                        if (currentCountry != null)
+                        // The previous country is stored when the next header starts, if it
+                        // has holidays.
+                        if (currentCountry != null && currentCountry.Holidays.Count() > 0)
                         {
                             calendar.countries.Add(currentCountry);
                         }
@@ -93,18 +93,16 @@ namespace VeldeRix.SharePointHolidayLoader
                             }
                         }
 
-                        // Dates outside 1900-01-01 to 8900-12-31 are dropped but still counted in
-                        // loadedEventCount.
+                        // Dates outside 1900-01-01 to 8900-12-31 are dropped and not counted.
                         if (date >= minDate && date <= maxDate)
                         {
                             currentCountry.AddHoliday(eventName, date);
+                            loadedEventCount++;
                         }
-                        loadedEventCount++;
                     }
                 }
             }
-            // Only the last country needs holidays to be kept, unlike earlier ones stored at the
-            // next header.
+            // The last country, like the earlier ones, is kept only with holidays.
             if (currentCountry != null && currentCountry.Holidays.Count() > 0)
             {
                 calendar.countries.Add(currentCountry);

@@ -41,6 +41,26 @@ namespace VeldeRix.SharePointHolidayLoader.Tests
             Assert.Same(calendar[1], calendar["SWEDEN"]);
             Assert.Equal(3, calendar.EventCount);
         }
+
+        [Fact]
+        public void LoadSkipsLinesOutsideACountryAndDatesOutOfRange()
+        {
+            var calendar = LoadText("Preamble, 2024/1/1\n[Norway] 47\nNational Day, 2024/5/17\n[Not a header]\nChristmas Day, 2024/12/25\nFar Future, 9000/1/1\n");
+
+            Assert.Equal("Norway", calendar.Countries.Single().Name);
+            Assert.Equal(new[] { "National Day", "Christmas Day" }, calendar[0].Holidays.Select(h => h.Event));
+            Assert.Equal(2, calendar.EventCount);
+        }
+
+        [Fact]
+        public void LoadLeavesOutCountriesWithNoHolidays()
+        {
+            var calendar = LoadText("[Denmark] 45\n[Norway] 47\nNational Day, 2024/5/17\n[Sweden] 46\n");
+            Assert.Equal(new[] { "Norway" }, calendar.Countries.Select(c => c.Name));
+
+            var ex = Assert.Throws<Exception>(() => LoadText("[Denmark] 45\n[Sweden] 46\n"));
+            Assert.Equal("No countries", ex.Message);
+        }
     }
 
     public class PublishTests : IDisposable
