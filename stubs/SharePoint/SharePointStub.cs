@@ -90,7 +90,8 @@ namespace SharePointStub
                 var request = new XmlDocument();
                 request.Load(context.Request.InputStream);
                 var call = (XmlElement)request.GetElementsByTagName("Body", SoapNamespace)[0].FirstChild;
-                var list = Lists.FirstOrDefault(l => l.Name.Equals(call["listName", ListsNamespace].InnerText, StringComparison.OrdinalIgnoreCase) || l.ID.Equals(call["listName", ListsNamespace].InnerText, StringComparison.OrdinalIgnoreCase));
+                var listName = call["listName", ListsNamespace].InnerText;
+                var list = Lists.FirstOrDefault(l => l.Name.Equals(listName, StringComparison.OrdinalIgnoreCase) || l.ID.Equals(listName, StringComparison.OrdinalIgnoreCase));
 
                 string body;
                 if (list == null)
