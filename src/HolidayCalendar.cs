@@ -79,18 +79,11 @@ namespace VeldeRix.SharePointHolidayLoader
                             // impossible dates such as 2023/2/30.
                             date = DateTime.ParseExact(match.Groups["Date"].Value, "yyyy/M/d", CultureInfo.InvariantCulture, DateTimeStyles.AllowLeadingWhite | DateTimeStyles.AllowTrailingWhite | DateTimeStyles.AllowInnerWhite | DateTimeStyles.AdjustToUniversal);
                         }
-                        catch (FormatException ex)
+                        catch (FormatException)
                         {
-                            // Out-of-calendar dates are skipped silently; any other format error
-                            // aborts the whole load.
-                            if (ex.Message.Equals("The DateTime represented by the string is not supported in calendar System.Globalization.GregorianCalendar."))
-                            {
-                                continue;
-                            }
-                            else
-                            {
-                                throw;
-                            }
+                            // Out-of-calendar dates are skipped silently, whatever the language of
+                            // the framework's message.
+                            continue;
                         }
 
                         // Dates outside 1900-01-01 to 8900-12-31 are dropped and not counted.

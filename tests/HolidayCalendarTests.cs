@@ -43,9 +43,9 @@ namespace VeldeRix.SharePointHolidayLoader.Tests
         }
 
         [Fact]
-        public void LoadSkipsLinesOutsideACountryAndDatesOutOfRange()
+        public void LoadSkipsLinesOutsideACountryAndImpossibleOrOutOfRangeDates()
         {
-            var calendar = LoadText("Preamble, 2024/1/1\n[Norway] 47\nNational Day, 2024/5/17\n[Not a header]\nChristmas Day, 2024/12/25\nFar Future, 9000/1/1\n");
+            var calendar = LoadText("Preamble, 2024/1/1\n[Norway] 47\nNational Day, 2024/5/17\n[Not a header]\nChristmas Day, 2024/12/25\nLeap Day, 2023/2/29\nFar Future, 9000/1/1\n");
 
             Assert.Equal("Norway", calendar.Countries.Single().Name);
             Assert.Equal(new[] { "National Day", "Christmas Day" }, calendar[0].Holidays.Select(h => h.Event));
