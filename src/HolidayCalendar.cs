@@ -146,7 +146,7 @@ namespace VeldeRix.SharePointHolidayLoader
                 {
                     var dictionary = new Dictionary<string, object>();
                     dictionary.Add("Title", holiday.Event);
-                    dictionary.Add(@"Location", country);
+                    dictionary.Add("Location", country);
                     dictionary.Add("fAllDayEvent", true);
                     // Start and end are the same day; with fAllDayEvent set this gives a one-day
                     // event.

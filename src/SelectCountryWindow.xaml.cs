@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Collections;
 using System.Windows;
 
 namespace VeldeRix.SharePointHolidayLoader
